@@ -19,6 +19,7 @@ public class Camera_Controller : MonoBehaviour
     #region Unity Functions
     private void Awake()
     {
+        Cursor.lockState = CursorLockMode.Confined;
         AudioManager.Instance.PlayOneShot(SoundEffect.Bell, 1f);
         AudioManager.Instance.ChangeBGM(Resources.Load<AudioClip>("Audio/BGM/LoopFinal"));
     }

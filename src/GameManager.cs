@@ -28,6 +28,6 @@ public class GameManager : MonoBehaviour
     private void Start()
     {
         // Throws if no object of that name exists.
-        floorScriptRef = GameObject.Find("Room\\Floor").GetComponent<FloorScript>();
+        floorScriptRef = GameObject.Find("Room/Floor").GetComponent<FloorScript>();
     }
 }

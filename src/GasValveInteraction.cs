@@ -89,7 +89,7 @@ public class GasValveInteraction : MonoBehaviour
         maxRepairCount = repairCount;
 
         valveRepairDisplayInstance = Instantiate(valveRepairDisplayPrefab, transform.position, Quaternion.identity);
-        valveRepairDisplayInstance.GetComponent<ValveRepairDisplay>().UpdateRepairReticle(0, maxRepairCount);
+        valveRepairDisplayInstance.GetComponent<ValveRepairDisplay>().UpdateRepairReticle(repairCount, maxRepairCount);
     }
 
     public void RepairAction()
