@@ -80,8 +80,8 @@ public class AgentScript : FlammableScript
 
     /// <summary>
     /// dead is set at once so Update and Wander stop steering. After one second the body ragdolls
-    /// and any fire is unparented so it stays where it is. Each death then raises the OSHA
-    /// threshold and the violation level by 10 and bumps the death counter.
+    /// and any fire is unparented so it stays where it is. Each death then bumps the death counter
+    /// and raises the OSHA threshold and the violation level by 10, which shows the new count.
     /// </summary>
     private IEnumerator Killroutine()
     {
@@ -98,9 +98,9 @@ public class AgentScript : FlammableScript
         {
             fireObject.transform.SetParent(null);
         }
+        AgentMastermind.AgentDeathCount++;
         OSHA_Controller.RaiseThresholdLevel(10);
         OSHA_Controller.ChangeCurrentViolationLevel(10);
-        AgentMastermind.AgentDeathCount++;
     }
 
     private void Start()
@@ -183,7 +183,11 @@ public class AgentScript : FlammableScript
         while (!dead)
         {
             float wanderTime = Random.Range(minWanderTime, maxWanderTime);
-            path = FloorScript.Instance.Graph.GetPath(transform.position, ChooseTargetLocation());
+            // An agent sent to a valve keeps its path there until it breaks the valve.
+            if (wandering)
+            {
+                path = FloorScript.Instance.Graph.GetPath(transform.position, ChooseTargetLocation());
+            }
             // Assumes GetPath returns at least one point.
             target = path[0];
             // Burning agents run at full speed, calm ones at half.
