@@ -36,13 +36,14 @@ namespace UnityEngine
             return go;
         }
 
-        /// <summary>Destroys everything, kept objects too, and starts the clock again.</summary>
+        /// <summary>Destroys every scene object, kept ones too, and starts the clock again. Assets stay.</summary>
         public static void Reset()
         {
-            foreach (GameObject g in objects.ToArray()) DestroyNow(g);
+            foreach (GameObject g in objects.ToArray().Where(g => g.transform.parent is null && !g.asset)) DestroyNow(g);
             pendingDestroy.Clear();
             coroutines.Clear();
             Time.time = 0;
+            Application.hasQuit = false;
             Input.Reset();
         }
 
@@ -284,10 +285,10 @@ namespace UnityEngine.SceneManagement
         /// <summary>The host says how each scene is built.</summary>
         public static void Register(string name, Action builder) => builders[name] = builder;
 
-        /// <summary>Destroys every object not kept by DontDestroyOnLoad, builds the scene, then runs Awake.</summary>
+        /// <summary>Destroys every scene object not kept by DontDestroyOnLoad, builds the scene, then runs Awake.</summary>
         public static void LoadScene(string sceneName)
         {
-            foreach (GameObject g in Engine.objects.ToArray().Where(g => g.transform.parent is null && !g.keep)) Engine.DestroyNow(g);
+            foreach (GameObject g in Engine.objects.ToArray().Where(g => g.transform.parent is null && !g.keep && !g.asset)) Engine.DestroyNow(g);
             loadedScene = sceneName;
             Engine.loading = true;
             try
