@@ -62,6 +62,7 @@ public class GameTests
         Engine.Frame();
         Assert.True(Program.Execute("button mainmenu"));
         Assert.Equal("MainMenu", SceneManager.loadedScene);
+        Assert.Single(Engine.ActiveObjects(), g => g.GetComponent<AudioManager>());
         Assert.NotNull(GameObject.Find("Canvas/HelpPanel"));
 
         Program.Execute("button quit");
@@ -331,6 +332,16 @@ public class GameTests
         Input.PressKey(KeyCode.Escape);
         Engine.Frame();
         Assert.Null(GameObject.Find("Canvas/PausePanel"));
+    }
+
+    [Fact]
+    public void AgentLightsAFireInsteadWhenEveryValveIsBroken()
+    {
+        Play();
+        GasValveInteraction.ActiveGasValves.ForEach(v => v.BreakAction());
+        Agents()[0].IdentifyBreakValve();
+        Engine.Frame();
+        Assert.Single(Fires());
     }
 
     /// <summary>Sends the agent to a valve and plays until one is broken.</summary>

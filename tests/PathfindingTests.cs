@@ -51,6 +51,17 @@ public class PathfindingTests
     }
 
     [Fact]
+    public void GridNodesShareOneEdgePerNeighbourAndSnapHalvesUp()
+    {
+        var graph = new Graph(Vector3.zero, new Vector3(1, 1, 1));
+
+        Assert.Equal(3, graph.Nodes[new Vector3(-0.5f, 0, -0.5f)].Neighbors.Count);
+        Assert.Equal(8, graph.Nodes[Vector3.zero].Neighbors.Count);
+        Assert.Equal(10, 7.5f.RoundToNearestInterval(5));
+        Assert.Equal(5, 6f.RoundToNearestInterval(5));
+    }
+
+    [Fact]
     public void PriorityQueueDequeuesLowestFirstAfterUpdates()
     {
         var queue = new PriorityQueue<float, string>();
