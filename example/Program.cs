@@ -36,6 +36,7 @@ public static class Program
         string arg = string.Join(' ', words.Skip(1));
         float[] numbers = words.Skip(1).Select(w => float.TryParse(w, NumberStyles.Float, CultureInfo.InvariantCulture, out float n) ? n : float.NaN).ToArray();
         bool hasButton = Scenes.Buttons.TryGetValue(arg, out var button) && button.button.activeInHierarchy;
+        ButtonLerpScript lerp = hasButton ? button.button.GetComponent<ButtonLerpScript>() : null;
         switch (words.FirstOrDefault())
         {
             case "wait" when numbers.Length == 1 && numbers[0] >= 0:
@@ -57,11 +58,11 @@ public static class Program
                 button.click();
                 Engine.Frame();
                 return true;
-            case "hover" when hasButton && button.button.GetComponent<ButtonLerpScript>():
-                button.button.GetComponent<ButtonLerpScript>().OnMouseOver();
+            case "hover" when lerp:
+                lerp.OnMouseOver();
                 return true;
-            case "leave" when hasButton && button.button.GetComponent<ButtonLerpScript>():
-                button.button.GetComponent<ButtonLerpScript>().OnMouseExit();
+            case "leave" when lerp:
+                lerp.OnMouseExit();
                 return true;
             case "show" when words.Length == 1:
                 Show();

@@ -385,7 +385,9 @@ public class GameTests
         Engine.Frame();
     }
 
-    private static T Find<T>() where T : Component => Engine.ActiveObjects().Select(g => g.GetComponent<T>()).First(c => c);
+    private static T[] All<T>() where T : Component => Engine.ActiveObjects().Select(g => g.GetComponent<T>()).Where(c => c).ToArray();
+
+    private static T Find<T>() where T : Component => All<T>().First();
 
     private static string Text(string name) => GameObject.Find(name).GetComponent<Text>().text;
 
@@ -396,8 +398,7 @@ public class GameTests
     private static string Flame(FlammableScript burning) =>
         string.Join(",", burning.transform.GetComponentsInChildren<FireScript>().Select(f => f.gameObject.name));
 
-    private static AgentScript[] Agents() =>
-        Engine.ActiveObjects().Select(g => g.GetComponent<AgentScript>()).Where(a => a).ToArray();
+    private static AgentScript[] Agents() => All<AgentScript>();
 
     private static Transform[] Fires() =>
         Engine.ActiveObjects().Where(g => g.GetComponent<FireScript>() && g.transform.parent == null).Select(g => g.transform).ToArray();
