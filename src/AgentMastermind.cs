@@ -70,8 +70,10 @@ public class AgentMastermind : MonoBehaviour
         // removing nodes, before the traversable nodes are collected.
         yield return null;
         yield return null;
-        // The static list outlives this component, so agents from an earlier run are dropped here.
+        // The static lists outlive this component, so agents and key positions from an earlier run
+        // are dropped here.
         activeAgents.Clear();
+        keyPositions.Clear();
         // Copied into a static field so the static AgentDeathCount setter can play the counter
         // animation.
         uiDeathCounterController = nonstaticDeathCounterController;

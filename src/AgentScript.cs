@@ -201,6 +201,8 @@ public class AgentScript : FlammableScript
         path = FloorScript.Instance.Graph.GetPath(transform.position, target.transform.position);
         focusTarget = target.transform.position;
         targetValve = target;
+        // An idle agent sets off at once instead of waiting for the next wander step.
+        SpeedPct = OnFire ? 1f : 0.5f;
     }
 
     /// <summary>

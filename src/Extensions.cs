@@ -17,7 +17,7 @@ public static class Extensions
 
     /// <summary>
     /// Rounds to the nearest multiple of interval, with halves rounding up. For interval 5, 7.5
-    /// gives 10 and 6 gives 5.
+    /// gives 10, 6 gives 5 and -8 gives -10.
     /// </summary>
     public static float RoundToNearestInterval(this float val, float interval)
     {
@@ -26,6 +26,10 @@ public static class Extensions
         if (remainder >= interval / 2f)
         {
             return val - remainder + interval;
+        }
+        else if (remainder < -interval / 2f)
+        {
+            return val - remainder - interval;
         }
         else
         {

@@ -20,6 +20,7 @@ class FireScript : MonoBehaviour
 
     #region Member Variables
     private Coroutine myFireRoutine;
+    private bool raisedViolationLevel;
     #endregion
 
     #region Unity Functions
@@ -45,6 +46,7 @@ class FireScript : MonoBehaviour
         if (!GetComponentInParent<AgentScript>())
         {
             OSHA_Controller.ChangeCurrentViolationLevel(ViolationLevel);
+            raisedViolationLevel = true;
         }
     }
 
@@ -97,7 +99,11 @@ class FireScript : MonoBehaviour
     #region Cleanup
     private void OnDestroy()
     {
-        OSHA_Controller.ChangeCurrentViolationLevel(-ViolationLevel);
+        // Only a fire that raised the violation level lowers it again.
+        if (raisedViolationLevel)
+        {
+            OSHA_Controller.ChangeCurrentViolationLevel(-ViolationLevel);
+        }
     }
     #endregion
 }

@@ -273,9 +273,9 @@ public class InteractionScript : MonoBehaviour
             }
 
             RaycastHit hit2;
-            // Any non-agent hit arms a smack, which can then land once the cursor moves onto an
-            // agent while the button is held.
-            if (Physics.Raycast(RC, out hit2, Mathf.Infinity, ~AgentLayerMask))
+            // When no agent was grabbed, any non-agent hit arms a smack, which can then land once
+            // the cursor moves onto an agent while the button is held.
+            if (!hasAgent && Physics.Raycast(RC, out hit2, Mathf.Infinity, ~AgentLayerMask))
             {
                 isDownForSmack = true;
             }

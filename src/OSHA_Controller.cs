@@ -131,7 +131,7 @@ public class OSHA_Controller : MonoBehaviour
         float secs = gameTimer % 60;
         float fraction = secs % 1;
 
-        gameOverAnimator.transform.Find("BG").Find("Core").Find("Score").GetComponent<Text>().text = "Your company lasted\n" + mins.ToString("00") + "m " + Mathf.Floor(secs).ToString("00") + "." + (fraction * 100).ToString("00") + "s";
+        gameOverAnimator.transform.Find("BG").Find("Core").Find("Score").GetComponent<Text>().text = "Your company lasted\n" + mins.ToString("00") + "m " + Mathf.Floor(secs).ToString("00") + "." + Mathf.Floor(fraction * 100).ToString("00") + "s";
         AudioManager.Instance.PlayOneShot(SoundEffect.LoseGame);
     }
 

@@ -345,8 +345,7 @@ public class PriorityQueue<TPriority, TValue> : ICollection<KeyValuePair<TPriori
     bool ICollection<KeyValuePair<TPriority, TValue>>.Contains(KeyValuePair<TPriority, TValue> item)
     {
         int itemIndex = FindIndex(item.Value);
-        // Value.Equals throws if a stored value is null.
-        return itemIndex > 0 && heap[itemIndex].Key.Equals(item.Key) && heap[itemIndex].Value.Equals(item.Value);
+        return itemIndex > 0 && heap[itemIndex].Key.Equals(item.Key) && Equals(heap[itemIndex].Value, item.Value);
     }
 
     bool ICollection<KeyValuePair<TPriority, TValue>>.IsReadOnly
@@ -371,12 +370,12 @@ public class PriorityQueue<TPriority, TValue> : ICollection<KeyValuePair<TPriori
 
     void ICollection.CopyTo(Array array, int index)
     {
-        ((ICollection)heap).CopyTo(array, index);
+        ((ICollection)heap.GetRange(1, Count)).CopyTo(array, index);
     }
 
     void ICollection<KeyValuePair<TPriority, TValue>>.CopyTo(KeyValuePair<TPriority, TValue>[] array, int arrayIndex)
     {
-        // Copies the dummy at index 0 as well, so the array gets Count + 1 entries.
-        heap.CopyTo(array, arrayIndex);
+        // Skips the dummy at index 0, so the array gets Count entries.
+        heap.CopyTo(1, array, arrayIndex, Count);
     }
 }

@@ -4,9 +4,9 @@ public class SmokeController : MonoBehaviour
 {
     void Start()
     {
-        // Each smoke object changes the meter by -1 when it spawns and by -1 again when it is
-        // destroyed.
-        OSHA_Controller.ChangeCurrentViolationLevel(-1);
+        // Each smoke object raises the meter by 1 when it spawns and lowers it by 1 again when it
+        // is destroyed.
+        OSHA_Controller.ChangeCurrentViolationLevel(1);
     }
 
     void OnDestroy()

@@ -106,6 +106,11 @@ public class GameTests
         Transform first = Fires().Single();
         Assert.Same(first.gameObject, Node(first.position).Fire);
         Assert.True(Meter() > calm);
+        float lit = Meter();
+        Object.Instantiate(first.gameObject, first.position, Quaternion.identity);
+        Engine.Frame();
+        Assert.Single(Fires());
+        Assert.Equal(lit, Meter());
 
         Engine.Run(5);
         Assert.True(Fires().Length > 1);
@@ -126,6 +131,7 @@ public class GameTests
     {
         Play();
         var desk = Find<SturdyObjectScript>().GetComponent<FlammableScript>();
+        float calm = Meter();
         LightFireAt(new Vector3(0, 0, 7.5f));
         Assert.True(desk.OnFire);
         Assert.Equal("FireSmall(Clone)", Flame(desk));
@@ -138,6 +144,7 @@ public class GameTests
         Click(desk.transform.position);
         Assert.False(desk.OnFire);
         Assert.True(desk.Smoke);
+        Assert.Equal(calm + 1, Meter());
         Engine.Run(6.2f);
         Assert.True(desk.OnFire);
 
@@ -145,6 +152,7 @@ public class GameTests
         Program.Execute("button repair");
         Click(desk.transform.position);
         Assert.False(desk.Smoke);
+        Assert.Equal(calm, Meter());
         Engine.Run(7);
         Assert.False(desk.OnFire);
     }
@@ -154,6 +162,15 @@ public class GameTests
     {
         Play();
         AgentScript agent = Agents()[0];
+        Rigidbody body = agent.GetComponent<Rigidbody>();
+        for (int frame = 0, still = 0; frame < 900 && still < 3; frame++)
+        {
+            Engine.Frame();
+            still = body.velocity == Vector3.zero ? still + 1 : 0;
+        }
+        agent.IdentifyBreakValve();
+        Engine.Run(0.1f);
+        Assert.NotEqual(Vector3.zero, body.velocity);
         GasValveInteraction valve = BreakValve(agent);
         Assert.True(Vector3.Distance(agent.transform.position, valve.transform.position) < 3.1f);
         GasScript cloud = Find<GasScript>();
@@ -223,7 +240,7 @@ public class GameTests
     public void HandShakesOutFireAndSmacksAgentsAndFirstAidClearsSmoke()
     {
         Play();
-        AgentScript agent = Agents()[0];
+        AgentScript agent = Agents().First(a => InView(a.transform.position));
         LightFireAt(agent.transform.position);
         Program.Execute("button hand");
         Vector3 grab = Camera.main.WorldToScreenPoint(agent.transform.position + Vector3.up);
@@ -238,6 +255,13 @@ public class GameTests
         }
         Assert.False(agent.OnFire);
         Assert.True(agent.Smoke);
+        AgentScript passed = Agents().First(a => a != agent && InView(a.transform.position));
+        Vector3 over = Camera.main.WorldToScreenPoint(passed.transform.position + Vector3.up);
+        Input.MoveMouse(over.x, over.y);
+        Engine.Run(0.1f);
+        Assert.False(passed.Ragdoll);
+        Engine.Run(1.1f);
+        Assert.True(agent.Ragdoll);
         Input.ReleaseMouse();
         Engine.Run(1.2f);
         Assert.False(agent.Ragdoll);
@@ -248,12 +272,11 @@ public class GameTests
         Assert.Contains("[sound] HealSound", console.ToString());
 
         Program.Execute("button hand");
-        AgentScript other = Agents()[1];
-        Vector3 floor = Camera.main.WorldToScreenPoint(Vector3.zero);
-        Input.MoveMouse(floor.x, 5);
+        AgentScript other = Agents().First(a => a != agent && InView(a.transform.position));
+        Vector3 target = Camera.main.WorldToScreenPoint(other.transform.position + Vector3.up);
+        Input.MoveMouse(target.x - 60, target.y);
         Input.PressMouse();
         Engine.Frame();
-        Vector3 target = Camera.main.WorldToScreenPoint(other.transform.position + Vector3.up);
         Input.MoveMouse(target.x, target.y);
         Engine.Run(0.1f);
         Assert.True(other.Ragdoll);
@@ -273,12 +296,12 @@ public class GameTests
         Assert.Equal(20, Meter());
         Assert.Equal(0.2f, GameObject.Find("Canvas/Meter").GetComponent<Image>().fillAmount, 4);
 
-        Engine.Run(5.4f);
+        Engine.Run(5.77f);
         OSHA_Controller.ChangeCurrentViolationLevel(500);
         Assert.Equal(100, Meter());
         Engine.Run(1);
         Assert.Equal("FadeInGameOver", GameObject.Find("Canvas/GameOver").GetComponent<Animator>().state);
-        Assert.Matches(@"^Your company lasted\n00m 05\.\d\ds$", Text("Canvas/GameOver/BG/Core/Score"));
+        Assert.Equal("Your company lasted\n00m 05.99s", Text("Canvas/GameOver/BG/Core/Score"));
         Assert.Equal(1, console.ToString().Split("[sound] LoseGame").Length - 1);
     }
 
@@ -388,6 +411,13 @@ public class GameTests
     private static T[] All<T>() where T : Component => Engine.ActiveObjects().Select(g => g.GetComponent<T>()).Where(c => c).ToArray();
 
     private static T Find<T>() where T : Component => All<T>().First();
+
+    /// <summary>Whether the spot is on screen and away from the edges that pan the camera.</summary>
+    private static bool InView(Vector3 world)
+    {
+        Vector3 screen = Camera.main.WorldToScreenPoint(world);
+        return Math.Abs(screen.x / Screen.width - 0.5f) < 0.3f && Math.Abs(screen.y / Screen.height - 0.5f) < 0.3f;
+    }
 
     private static string Text(string name) => GameObject.Find(name).GetComponent<Text>().text;
 

@@ -59,6 +59,7 @@ public class PathfindingTests
         Assert.Equal(8, graph.Nodes[Vector3.zero].Neighbors.Count);
         Assert.Equal(10, 7.5f.RoundToNearestInterval(5));
         Assert.Equal(5, 6f.RoundToNearestInterval(5));
+        Assert.Equal(-10, (-8f).RoundToNearestInterval(5));
     }
 
     [Fact]
@@ -73,6 +74,7 @@ public class PathfindingTests
         Assert.True(queue.UpdatePriority("e", 0));
         Assert.True(queue.UpdatePriority("a", 6));
         Assert.False(queue.UpdatePriority("x", 2));
+        Assert.Equal(4, queue.ToList().Count);
 
         Assert.Equal(new[] { "e", "c", "d", "a" }, Enumerable.Range(0, 4).Select(_ => queue.Dequeue()));
     }
