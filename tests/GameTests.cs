@@ -171,7 +171,7 @@ public class GameTests
         agent.IdentifyBreakValve();
         Engine.Run(0.1f);
         Assert.NotEqual(Vector3.zero, body.velocity);
-        GasValveInteraction valve = BreakValve(agent);
+        GasValveInteraction valve = PlayUntilAValveBreaks();
         Assert.True(Vector3.Distance(agent.transform.position, valve.transform.position) < 3.1f);
         GasScript cloud = Find<GasScript>();
         float size = cloud.transform.localScale.x;
@@ -202,7 +202,8 @@ public class GameTests
     {
         Play();
         AgentScript agent = Agents()[0];
-        GasValveInteraction valve = BreakValve(agent);
+        agent.IdentifyBreakValve();
+        GasValveInteraction valve = PlayUntilAValveBreaks();
         GasScript cloud = Find<GasScript>();
         LightFireAt(valve.transform.position);
 
@@ -367,10 +368,9 @@ public class GameTests
         Assert.Single(Fires());
     }
 
-    /// <summary>Sends the agent to a valve and plays until one is broken.</summary>
-    private static GasValveInteraction BreakValve(AgentScript agent)
+    /// <summary>Plays until an agent sent to a valve has broken one.</summary>
+    private static GasValveInteraction PlayUntilAValveBreaks()
     {
-        agent.IdentifyBreakValve();
         for (int frame = 0; frame < 900; frame++)
         {
             Engine.Frame();
