@@ -82,9 +82,9 @@ public class Graph
 
         // Pick a random position using the primary node that we found.
         Vector3 randomPosition = new Vector3(primaryNode.Position.x + UnityEngine.Random.Range(-2, 3), 0f, primaryNode.Position.z + UnityEngine.Random.Range(-2, 3));
-        // Offsets outside the grid fall back to the closest existing node, and the result is not
-        // checked for Traversable.
-        return GetTraversableGridLocationClosestTo(randomPosition, traversibleShortCircuit: true);
+        // Offsets outside the grid fall back to the closest existing node; a blocked node gives null.
+        Node node = GetTraversableGridLocationClosestTo(randomPosition, traversibleShortCircuit: true);
+        return node.Traversable ? node : null;
     }
 
     /// <summary>
