@@ -25,7 +25,7 @@ public class Graph
         Size = size;
         // This tests that our center and size align for the nodes we're adding. Because node indexes are
         // what we're using rather than positions, they *must* align exactly and evenly.
-        if ((center.x - size.x / 2) % 0.5f != 0 || (center.z - size.z / 2) % 0.5f != 0)
+        if ((center.x - size.x / 2) % NODE_INTERVAL != 0 || (center.z - size.z / 2) % NODE_INTERVAL != 0)
         {
             throw new Exception("Center and size aren't valid parameters. Talk to Dana.");
         }

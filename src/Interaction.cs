@@ -29,8 +29,7 @@ public class InteractionScript : MonoBehaviour
     float extinguishRadius = 15;
 
     /// <summary>
-    /// Bit 10 alone, meaning agents live on layer 10. The hand tool's smack raycast spells it out
-    /// as 1 &lt;&lt; 10.
+    /// Bit 10 alone, meaning agents live on layer 10.
     /// </summary>
     private const int AgentLayerMask = 1024; // 2^10
 
@@ -331,7 +330,7 @@ public class InteractionScript : MonoBehaviour
 
             RaycastHit hit;
             // hasStartedSmack limits each press to one slap. It is cleared on mouse up.
-            if (isDownForSmack && !hasStartedSmack && Physics.Raycast(Camera.main.ScreenPointToRay(Input.mousePosition), out hit, Mathf.Infinity, 1 << 10) && hit.rigidbody)
+            if (isDownForSmack && !hasStartedSmack && Physics.Raycast(Camera.main.ScreenPointToRay(Input.mousePosition), out hit, Mathf.Infinity, AgentLayerMask) && hit.rigidbody)
             {
                 AudioManager.Instance.PlayOneShot(SoundEffect.SlapSound);
 
