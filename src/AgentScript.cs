@@ -60,9 +60,9 @@ public class AgentScript : FlammableScript
 
             foreach (Transform child in transform)
             {
-                foreach (Collider bod in child.GetComponentsInChildren<Collider>())
+                foreach (Collider col in child.GetComponentsInChildren<Collider>())
                 {
-                    bod.enabled = value;
+                    col.enabled = value;
                 }
 
                 foreach (Rigidbody rb in child.GetComponentsInChildren<Rigidbody>())
@@ -257,19 +257,19 @@ public class AgentScript : FlammableScript
     public void IdentifyBreakValve()
     {
         // The flag is set when at least one valve is still intact.
-        bool brokenValvesAreAllReady = false;
+        bool anyValveIntact = false;
 
-        foreach(GasValveInteraction go in GasValveInteraction.ActiveGasValves)
+        foreach(GasValveInteraction valve in GasValveInteraction.ActiveGasValves)
         {
-            if (!go.IsBroken)
+            if (!valve.IsBroken)
             {
-                brokenValvesAreAllReady = true;
+                anyValveIntact = true;
                 break;
             }
         }
 
         GasValveInteraction chosenValve = null;
-        if (brokenValvesAreAllReady)
+        if (anyValveIntact)
         {
             chosenValve = GasValveInteraction.ActiveGasValves[Random.Range(0, GasValveInteraction.ActiveGasValves.Count)];
         }

@@ -10,9 +10,9 @@ public static class Extensions
         return (float)System.Math.Sqrt(Mathf.Pow((target.Position.x - node.Position.x), 2) + Mathf.Pow((target.Position.z - node.Position.z), 2));
     }
 
-    public static float DistanceTo(this Vector3 node, Vector3 target)
+    public static float DistanceTo(this Vector3 position, Vector3 target)
     {
-        return (float)System.Math.Sqrt(Mathf.Pow((target.x - node.x), 2) + Mathf.Pow((target.z - node.z), 2));
+        return (float)System.Math.Sqrt(Mathf.Pow((target.x - position.x), 2) + Mathf.Pow((target.z - position.z), 2));
     }
 
     /// <summary>

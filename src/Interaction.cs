@@ -23,7 +23,7 @@ public class InteractionScript : MonoBehaviour
 
     [SerializeField]
     private float fireExtinguishedDist = 10;
-    private float fireExtinguishDist;
+    private float shakeProgress;
 
     [SerializeField]
     float extinguishRadius = 15;
@@ -298,7 +298,7 @@ public class InteractionScript : MonoBehaviour
             agentPelvis = null;
             agentPosition = Vector3.zero;
             // Shake progress resets on each release, so it only builds up within a single grab.
-            fireExtinguishDist = 0;
+            shakeProgress = 0;
             hasAgent = false;
         }
 
@@ -316,8 +316,8 @@ public class InteractionScript : MonoBehaviour
 
                 // This sums squared step lengths. For example, a step of length 0.5 adds 0.25, so
                 // with the default of 10 it takes 41 such steps to exceed the threshold.
-                fireExtinguishDist += delta.sqrMagnitude;
-                if (fireExtinguishDist > fireExtinguishedDist)
+                shakeProgress += delta.sqrMagnitude;
+                if (shakeProgress > fireExtinguishedDist)
                 {
                     if (dragAgent.GetComponent<FlammableScript>().OnFire)
                     {

@@ -154,10 +154,10 @@ public class PriorityQueue<TPriority, TValue> : ICollection<KeyValuePair<TPriori
         {
             KeyValuePair<TPriority, TValue> changedItem = new KeyValuePair<TPriority, TValue>(newPriority,
                                                                                               heap[itemIndex].Value);
-            KeyValuePair<TPriority, TValue> lastItem = heap[itemIndex];
+            KeyValuePair<TPriority, TValue> oldItem = heap[itemIndex];
 
             // A lower value means a higher priority here, so a smaller new key moves the item up.
-            if (newPriority.CompareTo(lastItem.Key) < 0)
+            if (newPriority.CompareTo(oldItem.Key) < 0)
             {
                 // The new priority is higher. Percolate up.
                 PercolateUp(itemIndex, changedItem);
