@@ -67,7 +67,7 @@ public class FlammableScript : MonoBehaviour
     public GameObject Smoke { get; set; }
 
     /// <summary>
-    /// An event of formality Transform, bool, where the transform represents the fire, and the bool being true for on, false otherwise.
+    /// An event of a Transform and a bool, where the transform represents the fire, and the bool being true for on, false otherwise.
     /// </summary>
     public static readonly FlameEvent OnFireChange = new FlameEvent();
 

@@ -28,10 +28,9 @@ public class GasScript : MonoBehaviour
     {
         if (other.CompareTag("Fire"))
         {
-            Vector3 explosionPos = transform.position;
             // The blast is three times the cloud's scale, so older clouds explode wider. The valve
             // counts as repaired because the cloud is gone.
-            explosion = Instantiate(explosion, explosionPos, transform.rotation);
+            explosion = Instantiate(explosion, transform.position, transform.rotation);
             explosion.transform.localScale = transform.localScale * 3;
 
             myInteractionSource.ValveFullRepair();

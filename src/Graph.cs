@@ -219,9 +219,7 @@ public class Graph
 
         // When the end cannot be reached, the result is a one-element path that holds the start
         // position.
-        var allThePositions = new List<Vector3>();
-        allThePositions.Add(startNode.Position);
-        return allThePositions;
+        return new List<Vector3> { startNode.Position };
     }
 
     /// <summary>

@@ -271,10 +271,9 @@ public class InteractionScript : MonoBehaviour
                 AudioManager.Instance.PlayOneShot(SoundEffect.SlapSound);
             }
 
-            RaycastHit hit2;
             // When no agent was grabbed, any non-agent hit arms a smack, which can then land once
             // the cursor moves onto an agent while the button is held.
-            if (!hasAgent && Physics.Raycast(RC, out hit2, Mathf.Infinity, ~AgentLayerMask))
+            if (!hasAgent && Physics.Raycast(RC, out _, Mathf.Infinity, ~AgentLayerMask))
             {
                 isDownForSmack = true;
             }

@@ -56,7 +56,7 @@ public class OSHA_Controller : MonoBehaviour
     private void Start()
     {
         deathCounterShadow = deathCounter.transform.parent.GetComponent<Text>();
-        CurrViolationLevel = (0);
+        CurrViolationLevel = 0;
         gameOverAnimator = nonstaticGameOverAnimator;
         minViolationThresholdLevel = 0;
         isGameOver = false;

@@ -7,7 +7,7 @@ public class ValveRepairDisplay : MonoBehaviour
 
     public void UpdateRepairReticle(int currValveRep, int maxValveRep)
     {
-        repairReticle.fillAmount = 1 - Mathf.Min(0.975f, (float)currValveRep / (float)maxValveRep);
+        repairReticle.fillAmount = 1 - Mathf.Min(0.975f, (float)currValveRep / maxValveRep);
     }
 
     // Update is called once per frame
